@@ -4,7 +4,6 @@
  * timer ticks and media events run under one lock, as on the phone's one UI thread.
  */
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -22,7 +21,6 @@ namespace Microsoft.Phone
 {
     public static class Phone
     {
-        private const string Commands = "commands: tap N, select N I, slide N V, back, start, resume, wait S, quit";
         private static readonly object Ui = new object();
 
         public static void Run(Application app)
@@ -53,84 +51,66 @@ namespace Microsoft.Phone
             });
         }
 
-        // Runs one command; false when the app has ended.
+        // Runs one command; false when the app has ended. A number closes tap, select, slide and wait.
         public static bool Do(string command)
         {
-            string[] words = command.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            double number = 0;
-            if (!(words.Length == 1 && new[] { "back", "start", "resume", "quit" }.Contains(words[0])
-                || words.Length == 2 && new[] { "tap", "wait" }.Contains(words[0]) && Parse(words[1], out number)
-                || words.Length == 3 && new[] { "select", "slide" }.Contains(words[0]) && Parse(words[2], out number)))
-            {
-                Console.WriteLine(Commands);
-                return true;
-            }
+            string[] words = command.Split(' ', StringSplitOptions.RemoveEmptyEntries).Concat(new[] { "", "" }).ToArray();
+            double.TryParse(words.LastOrDefault(word => word != ""), NumberStyles.Float, CultureInfo.InvariantCulture, out double number);
             if (words[0] == "wait")
             {
-                Thread.Sleep(TimeSpan.FromSeconds(number));
+                Thread.Sleep(TimeSpan.FromSeconds(Math.Max(0, number)));
             }
             return Act(() =>
             {
-                switch (words[0])
+                var controls = new View(Application.Current.RootVisual as FrameworkElement).Controls;
+                object control = controls.ContainsKey(words[0]) && int.TryParse(words[1], out int index) ? controls[words[0]].ElementAtOrDefault(index) : null;
+                if (words[0] == "quit" || words[0] == "back" && !PhoneApplicationFrame.Root.NavigationService.CanGoBack)
                 {
-                    case "quit":
-                        return false;
-                    case "back":
-                        if (!PhoneApplicationFrame.Root.NavigationService.CanGoBack)
-                        {
-                            PhoneApplicationService.Current.OnClosing();
-                            foreach (IApplicationService service in Application.Current.ApplicationLifetimeObjects.OfType<IApplicationService>())
-                            {
-                                service.StopService();
-                            }
-                            return false;
-                        }
-                        PhoneApplicationFrame.Root.NavigationService.GoBack();
-                        break;
-                    case "start":
-                        PhoneApplicationService.Current.OnDeactivated();
-                        break;
-                    case "resume":
-                        PhoneApplicationService.Current.OnActivated();
-                        break;
-                    case "wait":
-                        break;
-                    default:
-                        List<object> controls = new View(Application.Current.RootVisual as FrameworkElement).Controls[words[0]];
-                        object control = int.TryParse(words[1], out int index) && index >= 0 && index < controls.Count ? controls[index] : null;
-                        if (control is ListBox list)
-                        {
-                            list.SelectedIndex = (int)number;
-                        }
-                        else if (control is Slider slider)
-                        {
-                            slider.Value = number;
-                        }
-                        else if (control is CheckBox box)
-                        {
-                            box.IsChecked = box.IsChecked != true;
-                        }
-                        else if (control is Button button)
-                        {
-                            button.OnClick();
-                        }
-                        else if (control is ApplicationBarIconButton barButton)
-                        {
-                            barButton.OnClick();
-                        }
-                        else
-                        {
-                            Console.WriteLine("the screen has no " + words[0] + " " + words[1]);
-                        }
-                        break;
+                    PhoneApplicationService.Current.OnClosing();
+                    foreach (IApplicationService service in Application.Current.ApplicationLifetimeObjects.OfType<IApplicationService>())
+                    {
+                        service.StopService();
+                    }
+                    return false;
+                }
+                else if (words[0] == "back")
+                {
+                    PhoneApplicationFrame.Root.NavigationService.GoBack();
+                }
+                else if (words[0] == "start")
+                {
+                    PhoneApplicationService.Current.OnDeactivated();
+                }
+                else if (words[0] == "resume")
+                {
+                    PhoneApplicationService.Current.OnActivated();
+                }
+                else if (control is ListBox list)
+                {
+                    list.SelectedIndex = (int)number;
+                }
+                else if (control is Slider slider)
+                {
+                    slider.Value = number;
+                }
+                else if (control is CheckBox box)
+                {
+                    box.IsChecked = box.IsChecked != true;
+                }
+                else if (control is Button button)
+                {
+                    button.OnClick();
+                }
+                else if (control is ApplicationBarIconButton barButton)
+                {
+                    barButton.OnClick();
+                }
+                else if (words[0] != "wait")
+                {
+                    Console.WriteLine("commands: tap N, select N I, slide N V, back, start, resume, wait S, quit");
                 }
                 return true;
             });
-        }
-
-        private static bool Parse(string word, out double number)
-        {
-            return double.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out number);
         }
 
         public static string Screen()
