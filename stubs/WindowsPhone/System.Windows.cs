@@ -77,12 +77,12 @@ namespace System.Windows
     {
     }
 
+    // A key that it lacks gives null, as on the phone.
     public class ResourceDictionary : Dictionary<object, object>
     {
         public new object this[object key]
         {
             get { return TryGetValue(key, out object value) ? value : null; }
-            set { base[key] = value; }
         }
     }
 
