@@ -83,6 +83,15 @@ namespace AndersonTale
             }
         }
 
+        //  返回离开页面时停止计时器，不再留住此页面
+        protected override void OnNavigatedFrom(NavigationEventArgs e)
+        {
+            if (e.NavigationMode == NavigationMode.Back)
+            {
+                this.timer.Stop();
+            }
+        }
+
 
         #region MediaElement Events
 

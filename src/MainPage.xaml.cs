@@ -37,7 +37,8 @@ namespace AndersonTale
                 App.ViewModel.LoadData();
             }
             this.Loading.Visibility = System.Windows.Visibility.Collapsed;
-            NavigationService.RemoveBackEntry();
+            if (NavigationService.CanGoBack)
+                NavigationService.RemoveBackEntry();
         }
 
         private void lb_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -73,21 +74,29 @@ namespace AndersonTale
                 case "lb_Part1":
                     if (App.ViewModel.LoadContent("安徒生童话", lb.SelectedIndex))
                         NavigationService.Navigate(new Uri("/DetailsPage.xaml?ResourceCatelog=安徒生童话", UriKind.Relative));
+                    else
+                        this.Loading.Visibility = System.Windows.Visibility.Collapsed;
                     break;
 
                 case "lb_Part2":
                     if (App.ViewModel.LoadContent("格林童话", lb.SelectedIndex))
                         NavigationService.Navigate(new Uri("/DetailsPage.xaml?ResourceCatelog=格林童话", UriKind.Relative));
+                    else
+                        this.Loading.Visibility = System.Windows.Visibility.Collapsed;
                     break;
 
                 case "lb_Part3":
                     if (App.ViewModel.LoadContent("豪夫童话", lb.SelectedIndex))
                         NavigationService.Navigate(new Uri("/DetailsPage.xaml?ResourceCatelog=豪夫童话", UriKind.Relative));
+                    else
+                        this.Loading.Visibility = System.Windows.Visibility.Collapsed;
                     break;
 
                 case "lb_Part4":
                     if (App.ViewModel.LoadContent("王尔德童话", lb.SelectedIndex))
                         NavigationService.Navigate(new Uri("/DetailsPage.xaml?ResourceCatelog=王尔德童话", UriKind.Relative));
+                    else
+                        this.Loading.Visibility = System.Windows.Visibility.Collapsed;
                     break;
             }
             lb.SelectedIndex = -1;

@@ -54,6 +54,10 @@ namespace Microsoft.Phone.Controls
         protected internal virtual void OnNavigatedTo(NavigationEventArgs e)
         {
         }
+
+        protected internal virtual void OnNavigatedFrom(NavigationEventArgs e)
+        {
+        }
     }
 
     public enum SupportedPageOrientation
@@ -201,7 +205,7 @@ namespace System.Windows.Navigation
             this.frame = frame;
         }
 
-        internal bool CanGoBack
+        public bool CanGoBack
         {
             get { return this.backStack.Count > 0; }
         }
@@ -229,6 +233,7 @@ namespace System.Windows.Navigation
                 .ToDictionary(pair => Uri.UnescapeDataString(pair[0]), pair => Uri.UnescapeDataString(pair.Length > 1 ? pair[1] : "")));
             if (this.frame.Content is PhoneApplicationPage left)
             {
+                left.OnNavigatedFrom(new NavigationEventArgs { NavigationMode = NavigationMode.New });
                 this.backStack.Push(left);
             }
             Show(page);
@@ -237,6 +242,7 @@ namespace System.Windows.Navigation
 
         public void GoBack()
         {
+            ((PhoneApplicationPage)this.frame.Content).OnNavigatedFrom(new NavigationEventArgs { NavigationMode = NavigationMode.Back });
             Show(this.backStack.Pop());
         }
 
@@ -282,6 +288,13 @@ namespace System.Windows.Navigation
 
     public class NavigationEventArgs : EventArgs
     {
+        public NavigationMode NavigationMode { get; internal set; }
+    }
+
+    public enum NavigationMode
+    {
+        New,
+        Back,
     }
 
     public class NavigationFailedEventArgs : EventArgs
