@@ -80,8 +80,7 @@ namespace AndersonTale
         private void ReadIndex(string IndexFile, ObservableCollection<ItemViewModel> Items)
         {
             string response = string.Empty;
-            string resource = IndexFile;
-            StreamResourceInfo resourceInfo = Application.GetResourceStream(new Uri(resource, UriKind.Relative));
+            StreamResourceInfo resourceInfo = Application.GetResourceStream(new Uri(IndexFile, UriKind.Relative));
             using (StreamReader sr = new StreamReader(resourceInfo.Stream))
             {
                 response = sr.ReadToEnd();
@@ -96,8 +95,7 @@ namespace AndersonTale
         private void ReadMemo(string IndexFile, ObservableCollection<ItemViewModel> Items)
         {
             string response = string.Empty;
-            string resource = IndexFile;
-            StreamResourceInfo resourceInfo = Application.GetResourceStream(new Uri(resource, UriKind.Relative));
+            StreamResourceInfo resourceInfo = Application.GetResourceStream(new Uri(IndexFile, UriKind.Relative));
             using (StreamReader sr = new StreamReader(resourceInfo.Stream))
             {
                 response = sr.ReadToEnd();
