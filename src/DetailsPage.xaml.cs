@@ -70,16 +70,16 @@ namespace AndersonTale
 
         protected override void OnNavigatedTo(NavigationEventArgs e)
         {
-            string selectedIndex = "";
+            string resourceCatelog = "";
 
             // The page sets its data context and audio source only when a ResourceCatelog value is
             // in the query; without it the text and audio stay unset.
-            if (this.NavigationContext.QueryString.TryGetValue("ResourceCatelog", out selectedIndex))
+            if (this.NavigationContext.QueryString.TryGetValue("ResourceCatelog", out resourceCatelog))
             {
 
                 this.DataContext = App.ViewModel.ContentItems;
 
-                this.meVideo.Source = new Uri(App.SourcePath + selectedIndex + "/mp3/" + App.ViewModel.ContentItems.LineOne + ".mp3", UriKind.Absolute);
+                this.meVideo.Source = new Uri(App.SourcePath + resourceCatelog + "/mp3/" + App.ViewModel.ContentItems.LineOne + ".mp3", UriKind.Absolute);
             }
         }
 

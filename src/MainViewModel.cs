@@ -92,10 +92,10 @@ namespace AndersonTale
             }
         }
 
-        private void ReadMemo(string IndexFile, ObservableCollection<ItemViewModel> Items)
+        private void ReadMemo(string MemoFile, ObservableCollection<ItemViewModel> Items)
         {
             string response = string.Empty;
-            StreamResourceInfo resourceInfo = Application.GetResourceStream(new Uri(IndexFile, UriKind.Relative));
+            StreamResourceInfo resourceInfo = Application.GetResourceStream(new Uri(MemoFile, UriKind.Relative));
             using (StreamReader sr = new StreamReader(resourceInfo.Stream))
             {
                 response = sr.ReadToEnd();

@@ -30,13 +30,13 @@ namespace AndersonTale
                 throw new InvalidOperationException("The style was not found.");
             }
 
-            ProgressBar sliderPB = new ProgressBar()
+            ProgressBar progressBar = new ProgressBar()
             {
                 IsIndeterminate = true,
                 Style = progressBarStyle,
 
             };
-            ContentPanel.Children.Add(sliderPB);
+            ContentPanel.Children.Add(progressBar);
         }
 
         /// <summary>
